@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class NetworkPlayer : NetworkObject
+{
+    private void LateUpdate()
+    {
+        
+    }
+}
