@@ -1,0 +1,6 @@
+CREATE TABLE IF NOT EXISTS HorrorLobby (
+    lobbyname VARCHAR(64) NOT NULL,
+    ip VARCHAR(45) NOT NULL,
+    lan VARCHAR(45) NOT NULL,
+    port INT NOT NULL
+);

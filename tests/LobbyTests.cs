@@ -1,0 +1,64 @@
+using System.Net.Sockets;
+using System.Text.RegularExpressions;
+using Xunit;
+
+public class LobbyTests : SceneTest
+{
+    public LobbyTests()
+    {
+        Sql("DELETE FROM HorrorLobby");
+    }
+
+    [Fact]
+    public void LobbyListsTheRoomsOfTheServiceAndListsThemAgainWhenReopened()
+    {
+        Sql("INSERT INTO HorrorLobby VALUES ('Crypt', '127.0.0.2', '127.0.0.3', 4001), ('Attic', '127.0.0.1', '127.0.0.3', 3001)");
+        Scene scene = Scene.Lobby();
+        Assert.True(Until(() => Screen.Contains("Room: Attic")));
+        Assert.Contains("Room: Crypt\nJoinButton: Join\nRoom: Attic\nJoinButton: Join\n", Screen);
+
+        Sql("INSERT INTO HorrorLobby VALUES ('Cellar', '127.0.0.4', '127.0.0.3', 3001)");
+        scene.Do("menu");
+        Assert.True(Until(() => Screen.Contains("Room: Cellar")));
+        Assert.Equal(3, Regex.Matches(Screen, "JoinButton").Count);
+    }
+
+    [Fact]
+    public void CreatePublishesTheRoomAndItsServerAnswersOnPort3001()
+    {
+        Scene scene = Scene.Lobby();
+        scene.Do("room Crypt");
+        scene.Do("name Alice");
+        scene.Do("create");
+        Assert.True(Until(() => Screen.Contains("LobbyRoomName: Crypt")));
+        Assert.Contains("Player: Alice", Screen);
+
+        using (var player = new UdpClient(0))
+        {
+            var writer = new NetworkWriter();
+            writer.WriteDatagram_ClientConnectionMessage("Bob");
+            player.Send(writer.AsArray(), writer.AsArray().Length, "127.0.0.1", 3001);
+            NetworkReader reader = Receive(player);
+            Assert.Equal(new object[] { 1, 100, "Alice" }, new object[] { reader.ReadInt32(), reader.ReadInt32(), reader.ReadString() });
+        }
+
+        scene.Do("menu");
+        Assert.True(Until(() => Screen.Contains("Room: Crypt")));
+    }
+
+    [Fact]
+    public void CreateWithoutRoomNameDoesNothingAndPlayerNameDefaultsToPeter()
+    {
+        Scene scene = Scene.Lobby();
+        scene.Do("create");
+        Until(() => false, 1);
+        Assert.DoesNotContain("LobbyRoomName", Screen);
+
+        scene.Do("room Crypt");
+        scene.Do("create");
+        Assert.True(Until(() => Screen.Contains("Player: Peter")));
+        scene.Do("menu");
+        Assert.True(Until(() => Screen.Contains("Room: Crypt")));
+        Assert.Single(Regex.Matches(Screen, "JoinButton"));
+    }
+}

@@ -1,0 +1,51 @@
+using System;
+using System.Collections;
+using System.Diagnostics;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using UnityEngine;
+using Xunit;
+
+// Loads the example's scenes; the lobby service stand-in must be up (stubs/start-services.sh).
+public abstract class SceneTest : IDisposable
+{
+    protected static string Screen
+    {
+        get { return Engine.Screen(); }
+    }
+
+    // Runs the frames until done, at most for the given seconds.
+    protected static bool Until(Func<bool> done, double seconds = 10)
+    {
+        Stopwatch watch = Stopwatch.StartNew();
+        while (!done())
+        {
+            if (watch.Elapsed.TotalSeconds > seconds)
+                return false;
+            Engine.Step();
+            Thread.Sleep(10);
+        }
+        return true;
+    }
+
+    protected static void Sql(string sql)
+    {
+        bool sent = false;
+        for (IEnumerator send = NetworkManager.IESend(sql, ok => sent = ok); send.MoveNext();)
+            Until(() => ((AsyncOperation)send.Current).isDone);
+        Assert.True(sent, sql);
+    }
+
+    protected static NetworkReader Receive(UdpClient socket)
+    {
+        Assert.True(Until(() => socket.Available > 0), "no datagram");
+        var sender = new IPEndPoint(IPAddress.Any, 0);
+        return new NetworkReader(socket.Receive(ref sender));
+    }
+
+    public void Dispose()
+    {
+        Engine.Quit();
+    }
+}
