@@ -1,3 +1,4 @@
+using System.Net;
 using System.Net.Sockets;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -35,11 +36,8 @@ public class LobbyTests : SceneTest
 
         using (var player = new UdpClient(0))
         {
-            var writer = new NetworkWriter();
-            writer.WriteDatagram_ClientConnectionMessage("Bob");
-            player.Send(writer.AsArray(), writer.AsArray().Length, "127.0.0.1", 3001);
-            NetworkReader reader = Receive(player);
-            Assert.Equal(new object[] { 1, 100, "Alice" }, new object[] { reader.ReadInt32(), reader.ReadInt32(), reader.ReadString() });
+            Send(player, new IPEndPoint(IPAddress.Loopback, 3001), 1, "Bob");
+            Expect(player, 1, 100, "Alice");
         }
 
         scene.Do("menu");

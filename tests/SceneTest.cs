@@ -37,11 +37,26 @@ public abstract class SceneTest : IDisposable
         Assert.True(sent, sql);
     }
 
-    protected static NetworkReader Receive(UdpClient socket)
+    // Sends a datagram of ints and strings, as NetworkWriter writes them.
+    protected static void Send(UdpClient socket, IPEndPoint to, params object[] values)
+    {
+        var writer = new NetworkWriter();
+        foreach (object value in values)
+        {
+            if (value is string text) writer.Write(text); else writer.Write((int)value);
+        }
+        socket.Send(writer.AsArray(), writer.AsArray().Length, to);
+    }
+
+    // Receives the next datagram, running the frames meanwhile; it is to hold exactly these values.
+    protected static void Expect(UdpClient socket, params object[] values)
     {
         Assert.True(Until(() => socket.Available > 0), "no datagram");
         var sender = new IPEndPoint(IPAddress.Any, 0);
-        return new NetworkReader(socket.Receive(ref sender));
+        var reader = new NetworkReader(socket.Receive(ref sender));
+        foreach (object value in values)
+            Assert.Equal(value, value is string ? (object)reader.ReadString() : reader.ReadInt32());
+        Assert.Equal(0, reader.Length);
     }
 
     public void Dispose()

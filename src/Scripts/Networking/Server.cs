@@ -43,7 +43,10 @@ public class Server : NetworkHandler
                 case 0: //DISCONNECT
                     Debug.Log("[Client Disconnected]");
                     Lobby.LobbyRoom.RemovePlayer(clients[sender].id);
+                    NetworkWriter writer = new NetworkWriter();
+                    writer.WriteDatagram_ServerDisconnect(clients[sender].id);
                     clients.Remove(sender);
+                    SendToAll(writer.AsArray());
                     break;
                 case 1: //CONNECT
                     Debug.Log("[Client Connected]");
@@ -71,6 +74,7 @@ public class Server : NetworkHandler
             }
         }
 
+        writer.Clear();
         writer.WriteDatagram_ServerConnectionMessage(100, Lobby.GetPlayerName());
         SendMessage(writer.AsArray(), sender);
 

@@ -29,6 +29,7 @@ public class LobbyRoom : MonoBehaviour
     public void ExitLobbyRoom()
     {
         gameObject.SetActive(false);
+        lobbyPlayers.Clear();
         if (NetworkHandler.IsServer)
         {
             Server.Close();
