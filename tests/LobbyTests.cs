@@ -5,11 +5,6 @@ using Xunit;
 
 public class LobbyTests : SceneTest
 {
-    public LobbyTests()
-    {
-        Sql("DELETE FROM HorrorLobby");
-    }
-
     [Fact]
     public void LobbyListsTheRoomsOfTheServiceAndListsThemAgainWhenReopened()
     {
@@ -58,5 +53,21 @@ public class LobbyTests : SceneTest
         scene.Do("menu");
         Assert.True(Until(() => Screen.Contains("Room: Crypt")));
         Assert.Single(Regex.Matches(Screen, "JoinButton"));
+    }
+
+    [Fact]
+    public void ToggleFlipsOnClickAndShowsTheHoverColourOfItsState()
+    {
+        Scene scene = Scene.Lobby();
+        Assert.True(Until(() => Screen.Contains("Toggle: Off\nToggle: RGBA(1.000, 0.000, 0.000, 1.000)")));
+        scene.Do("enter");
+        Assert.Contains("Toggle: RGBA(1.000, 0.500, 0.500, 1.000)", Screen);
+        scene.Do("click");
+        Assert.Contains("Toggle: On\nToggle: RGBA(0.000, 1.000, 0.000, 1.000)", Screen);
+        scene.Do("leave");
+        scene.Do("enter");
+        Assert.Contains("Toggle: RGBA(0.500, 1.000, 0.500, 1.000)", Screen);
+        scene.Do("leave");
+        Assert.Contains("Toggle: RGBA(0.000, 1.000, 0.000, 1.000)", Screen);
     }
 }

@@ -8,11 +8,6 @@ public class RoomTests : SceneTest
     static readonly IPEndPoint Host = new IPEndPoint(IPAddress.Loopback, 3001);
     static readonly IPEndPoint Player = new IPEndPoint(IPAddress.Loopback, 3000);
 
-    public RoomTests()
-    {
-        Sql("DELETE FROM HorrorLobby");
-    }
-
     [Fact]
     public void PlayerSendsItsNameToTheRoomsAddressAndListsWhoIsThere()
     {

@@ -10,6 +10,11 @@ using Xunit;
 // Loads the example's scenes; the lobby service stand-in must be up (stubs/start-services.sh).
 public abstract class SceneTest : IDisposable
 {
+    protected SceneTest()
+    {
+        Sql("DELETE FROM HorrorLobby");
+    }
+
     protected static string Screen
     {
         get { return Engine.Screen(); }
@@ -62,5 +67,6 @@ public abstract class SceneTest : IDisposable
     public void Dispose()
     {
         Engine.Quit();
+        Sql("DELETE FROM HorrorLobby");
     }
 }

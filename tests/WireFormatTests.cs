@@ -4,7 +4,7 @@ using Xunit;
 // The scripts hold static singletons and fixed UDP ports: one test at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-public class WireFormatTests
+public class WireFormatTests : SceneTest
 {
     [Fact]
     public void ReaderReadsBackWhatWriterWrote()
@@ -29,5 +29,17 @@ public class WireFormatTests
         Assert.Equal(new object[] { 1, "Bob" }, new object[] { reader.ReadInt32(), reader.ReadString() });
         Assert.Equal(new[] { 0, 0, 102, 0, 100 }, new[] { reader.ReadInt32(), reader.ReadInt32(), reader.ReadInt32(), reader.ReadInt32(), reader.ReadInt32() });
         Assert.Equal(0, reader.Length);
+    }
+
+    [Fact]
+    public void MovementDatagramSetsThePackedPositionOnTheReceivingObject()
+    {
+        NetworkObject sent = new GameObject("Sent").AddComponent<NetworkObject>();
+        NetworkObject received = new GameObject("Received").AddComponent<NetworkObject>();
+        sent.transform.position = new Vector3(4, 5.5f, -6);
+        var writer = new NetworkWriter();
+        MovementDatagram.Pack(sent, writer);
+        MovementDatagram.Unpack(received, new NetworkReader(writer.AsArray()));
+        Assert.Equal(new Vector3(4, 5.5f, -6), received.transform.position);
     }
 }

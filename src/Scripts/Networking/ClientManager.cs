@@ -5,7 +5,7 @@ using UnityEngine;
 public class ClientManager : MonoBehaviour
 {
     static ClientManager Instance;
-    public static Dictionary<IPEndPoint, Client> Clients;
+    public static Dictionary<IPEndPoint, Client> Clients = new Dictionary<IPEndPoint, Client>();
 
     private void Awake()
     {
@@ -22,7 +22,6 @@ public class ClientManager : MonoBehaviour
 
     public static void AddClient(IPEndPoint endPoint, Client client)
     {
-        
-        
+        Clients.Add(endPoint, client);
     }
 }

@@ -10,5 +10,6 @@ public class MovementDatagram
     public static void Unpack(NetworkObject networkObject, NetworkReader reader)
     {
         Vector3 pos = reader.ReadVector3();
+        networkObject.SetPosition(pos);
     }
 }
