@@ -23,10 +23,10 @@ public class LobbyTests : SceneTest
     public void CreatePublishesTheRoomAndItsServerAnswersOnPort3001()
     {
         Scene scene = Scene.Lobby();
-        scene.Do("room Crypt");
+        scene.Do("room Tom's Crypt");
         scene.Do("name Alice");
         scene.Do("create");
-        Assert.True(Until(() => Screen.Contains("LobbyRoomName: Crypt")));
+        Assert.True(Until(() => Screen.Contains("LobbyRoomName: Tom's Crypt")));
         Assert.Contains("Player: Alice", Screen);
 
         using (var player = new UdpClient(0))
@@ -36,7 +36,7 @@ public class LobbyTests : SceneTest
         }
 
         scene.Do("menu");
-        Assert.True(Until(() => Screen.Contains("Room: Crypt")));
+        Assert.True(Until(() => Screen.Contains("Room: Tom's Crypt")));
     }
 
     [Fact]

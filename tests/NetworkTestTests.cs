@@ -1,3 +1,7 @@
+using System.Net;
+using System.Net.Sockets;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
 using Xunit;
 
 public class NetworkTestTests : SceneTest
@@ -15,5 +19,11 @@ public class NetworkTestTests : SceneTest
         scene.Do("message world");
         scene.Do("send");
         Assert.True(Until(() => Screen.Contains("MessageBoard: [] world\n[] hello\n")));
+
+        using (var socket = new UdpClient(0))
+        {
+            Task burst = SendMany(socket, new IPEndPoint(IPAddress.Loopback, 4100), 5000, i => new object[] { "m" });
+            Assert.True(Until(() => burst.IsCompleted && Regex.Matches(Screen, @"\[\] m\n").Count == 5000, 20));
+        }
     }
 }

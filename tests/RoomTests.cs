@@ -1,5 +1,7 @@
 using System.Net;
 using System.Net.Sockets;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
 using Xunit;
 
 // One process holds one NetworkHandler: the other side of each exchange is a socket of the test.
@@ -35,6 +37,10 @@ public class RoomTests : SceneTest
             Assert.True(Until(() => Screen.Contains("Player: Bob\nPlayer: Alice\n")));
             Send(lan, Player, 0, 100);
             Assert.True(Until(() => !Screen.Contains("Player: Alice")));
+
+            // Datagrams that come in while the frames run are all read.
+            Task burst = SendMany(lan, Player, 5000, i => new object[] { 1, 200 + i, "Zed" });
+            Assert.True(Until(() => burst.IsCompleted && Regex.Matches(Screen, "Player: Zed").Count == 5000, 20));
         }
     }
 
@@ -61,12 +67,10 @@ public class RoomTests : SceneTest
             Expect(carol, 0, 101);
             Assert.True(Until(() => !Screen.Contains("Player: Bob")));
 
+            Sql("INSERT INTO HorrorLobby VALUES ('Tomb', '127.0.0.2', '127.0.0.3', 4001)");
             scene.Do("exit");
             Expect(carol, 0, 100);
-            Sql("INSERT INTO HorrorLobby VALUES ('Tomb', '127.0.0.2', '127.0.0.3', 4001)");
-            scene.Do("menu");
-            Assert.True(Until(() => Screen.Contains("Room: Tomb")));
-            Assert.DoesNotContain("Room: Crypt", Screen);
+            Assert.True(Until(() => Screen.Contains("Room: Tomb") && !Screen.Contains("Room: Crypt")));
 
             // Carol, still listed when the host left, comes back as 101; Bob as 102.
             scene.Do("create");

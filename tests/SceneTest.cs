@@ -1,9 +1,10 @@
 using System;
-using System.Collections;
 using System.Diagnostics;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using System.Threading.Tasks;
+using MySqlConnector;
 using UnityEngine;
 using Xunit;
 
@@ -34,12 +35,14 @@ public abstract class SceneTest : IDisposable
         return true;
     }
 
+    // Runs a statement on the lobby database itself.
     protected static void Sql(string sql)
     {
-        bool sent = false;
-        for (IEnumerator send = NetworkManager.IESend(sql, ok => sent = ok); send.MoveNext();)
-            Until(() => ((AsyncOperation)send.Current).isDone);
-        Assert.True(sent, sql);
+        using (var connection = new MySqlConnection("Server=127.0.0.1;User ID=lobby;Password=lobby;Database=horror"))
+        {
+            connection.Open();
+            new MySqlCommand(sql, connection).ExecuteNonQuery();
+        }
     }
 
     // Sends a datagram of ints and strings, as NetworkWriter writes them.
@@ -51,6 +54,19 @@ public abstract class SceneTest : IDisposable
             if (value is string text) writer.Write(text); else writer.Write((int)value);
         }
         socket.Send(writer.AsArray(), writer.AsArray().Length, to);
+    }
+
+    // Sends a datagram for each index from another thread, a little at a time, while the frames run.
+    protected static Task SendMany(UdpClient socket, IPEndPoint to, int count, Func<int, object[]> values)
+    {
+        return Task.Run(() =>
+        {
+            for (int i = 0; i < count; i++)
+            {
+                Send(socket, to, values(i));
+                if (i % 10 == 0) Thread.Sleep(1);
+            }
+        });
     }
 
     // Receives the next datagram, running the frames meanwhile; it is to hold exactly these values.

@@ -44,11 +44,18 @@ class LobbyServer
                 switch (request.Url.AbsolutePath)
                 {
                     case "/SetLobbyEntries.php":
-                        new MySqlCommand(form["sql"], connection).ExecuteNonQuery();
+                        // A room's values come as parameters: with its name to publish it, else to delete it.
+                        var command = new MySqlCommand(form.ContainsKey("lobbyname")
+                            ? "INSERT INTO HorrorLobby (lobbyname, ip, lan, port) VALUES (@lobbyname, @ip, @lan, @port)"
+                            : "DELETE FROM HorrorLobby WHERE ip = @ip AND port = @port", connection);
+                        foreach (var field in form)
+                            command.Parameters.AddWithValue("@" + field.Key, field.Value);
+                        command.ExecuteNonQuery();
                         return "1";
                     case "/GetLobbyEntries.php":
                         var rows = new List<string>();
-                        using (MySqlDataReader reader = new MySqlCommand("SELECT " + form["sel"] + " FROM " + form["table"], connection).ExecuteReader())
+                        string selection = string.Join(", ", Array.ConvertAll(form["sel"].Split(','), column => Quote(column.Trim())));
+                        using (MySqlDataReader reader = new MySqlCommand("SELECT " + selection + " FROM " + Quote(form["table"]), connection).ExecuteReader())
                         {
                             while (reader.Read())
                             {
@@ -69,5 +76,11 @@ class LobbyServer
         }
         context.Response.StatusCode = 404;
         return "";
+    }
+
+    // A column or table name, quoted so that it stays one name.
+    static string Quote(string name)
+    {
+        return "`" + name.Replace("`", "``") + "`";
     }
 }

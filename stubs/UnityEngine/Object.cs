@@ -164,6 +164,11 @@ namespace UnityEngine
             coroutine.Resume();
             return coroutine;
         }
+
+        public void StopCoroutine(Coroutine coroutine)
+        {
+            coroutine.done = true;
+        }
     }
 
     public sealed class Coroutine

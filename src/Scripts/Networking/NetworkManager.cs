@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Net;
 using System.Net.Sockets;
@@ -28,7 +29,7 @@ public class NetworkManager : MonoBehaviour
     public static IPEndPoint MyIP;
 
 
-    protected Queue<Action> jobQueue;
+    protected ConcurrentQueue<Action> jobQueue;
 
     private void Awake()
     {
@@ -41,7 +42,7 @@ public class NetworkManager : MonoBehaviour
             Destroy(this.gameObject);
         }
 
-        jobQueue = new Queue<Action>();
+        jobQueue = new ConcurrentQueue<Action>();
 
         StartCoroutine(NetworkManager.IEGetPublicIP((ctx) => 
         {
@@ -51,9 +52,9 @@ public class NetworkManager : MonoBehaviour
 
     private void Update()
     {
-        while (Instance.jobQueue.Count > 0)
+        while (Instance.jobQueue.TryDequeue(out Action job))
         {
-            Instance.jobQueue.Dequeue().Invoke();
+            job.Invoke();
         }
     }
 
@@ -78,17 +79,18 @@ public class NetworkManager : MonoBehaviour
 
         }));
 
-        string cmdText = string.Format("DELETE FROM `HorrorLobby` WHERE `HorrorLobby`.`ip` = '{0}' AND `HorrorLobby`.`port` = '{1}'", myIp, 3001);
-        yield return Instance.StartCoroutine(IESend(cmdText, (ctx) => { gotSent = ctx; }));
+        var fields = new Dictionary<string, string> { { "ip", myIp.ToString() }, { "port", "3001" } };
+        yield return Instance.StartCoroutine(IESend(fields, (ctx) => { gotSent = ctx; }));
         Debug.Log(gotSent ? "[Deleted Lobby]" : "[Delete lobby failed]");
         Lobby.RefreshLobbyList();
 
     }
 
-    public static IEnumerator IESend(string sql, Action<bool> gotSent)
+    // Posts the room's values; the lobby service puts them into its own statements.
+    public static IEnumerator IESend(Dictionary<string, string> fields, Action<bool> gotSent)
     {
         List<IMultipartFormSection> formData = new List<IMultipartFormSection>();
-        formData.Add(new MultipartFormDataSection("sql", sql));
+        foreach (var field in fields) formData.Add(new MultipartFormDataSection(field.Key, field.Value));
 
         UnityWebRequest uwr = UnityWebRequest.Post(SET_URL, formData);
 
@@ -124,10 +126,9 @@ public class NetworkManager : MonoBehaviour
 
         }));
 
-        string safeRoomName = (roomName ?? "").Replace("\\", "\\\\").Replace("'", "''");
-        string cmdText = string.Format("INSERT INTO HorrorLobby (lobbyname, ip, lan, port) VALUES ('{0}', '{1}', '{2}', '{3}')", safeRoomName, myIp, NetworkManager.GetLANIP(), 3001);
-        Debug.Log(cmdText);
-        yield return Instance.StartCoroutine(IESend(cmdText, (ctx) => { gotSent = ctx; }));
+        var fields = new Dictionary<string, string> { { "lobbyname", roomName ?? "" }, { "ip", myIp.ToString() }, { "lan", NetworkManager.GetLANIP().ToString() }, { "port", "3001" } };
+        Debug.Log(string.Join(", ", fields));
+        yield return Instance.StartCoroutine(IESend(fields, (ctx) => { gotSent = ctx; }));
         Debug.Log(gotSent ? "[Published Lobby]" : "[Lobby publish failed]");
         if (gotSent)
         {

@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Net;
 using System.Net.Sockets;
@@ -16,7 +17,7 @@ public class NetworkTest : MonoBehaviour
     public TextMeshProUGUI messageBoard;
     byte[] data = new byte[1024];
 
-    Queue<Action> JobQueue = new Queue<Action>();
+    ConcurrentQueue<Action> JobQueue = new ConcurrentQueue<Action>();
     bool isConnected;
     UdpClient socket;
     Thread listenThread;
@@ -30,9 +31,9 @@ public class NetworkTest : MonoBehaviour
 
     private void Update()
     {
-        while (JobQueue.Count > 0)
+        while (JobQueue.TryDequeue(out Action job))
         {
-            JobQueue.Dequeue().Invoke();
+            job.Invoke();
         }
     }
 

@@ -28,6 +28,7 @@ public class Lobby : MonoBehaviour
     public GameObject serverPrefab;
 
     public static LobbyRoom LobbyRoom => Instance.lobbyRoom;
+    Coroutine loading;
 
     private void Awake()
     {
@@ -67,7 +68,8 @@ public class Lobby : MonoBehaviour
         {
             Destroy(entry.gameObject);
         }
-        Instance.StartCoroutine(Instance.LoadLobbyEntries());
+        if (Instance.loading != null) Instance.StopCoroutine(Instance.loading);
+        Instance.loading = Instance.StartCoroutine(Instance.LoadLobbyEntries());
     }
 
     IEnumerator LoadLobbyEntries()
