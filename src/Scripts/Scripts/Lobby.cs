@@ -83,8 +83,8 @@ public class Lobby : MonoBehaviour
         List<string> lobbies = new List<string>(result.Split(new[] { "<|>" }, System.StringSplitOptions.RemoveEmptyEntries));
         for (int i = 0; i < lobbies.Count; i++)
         {
-            string[] prefix = lobbies[i].Split(new[] { "<:>" }, System.StringSplitOptions.RemoveEmptyEntries);
-            Instantiate(lobbyEntryPrefab, lobbyContent).Init(prefix[0], new Connection(IPAddress.Parse(prefix[1]), IPAddress.Parse(prefix[2]), int.Parse(prefix[3])));
+            string[] columns = lobbies[i].Split(new[] { "<:>" }, System.StringSplitOptions.RemoveEmptyEntries);
+            Instantiate(lobbyEntryPrefab, lobbyContent).Init(columns[0], new Connection(IPAddress.Parse(columns[1]), IPAddress.Parse(columns[2]), int.Parse(columns[3])));
         }
     }
 
